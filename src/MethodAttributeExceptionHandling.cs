@@ -17,22 +17,22 @@ namespace TempTestConsoleApplication
                 if (actionExecutedContext.Exception as BusinessLayerException != null)
                 {
                     var businessExp = actionExecutedContext.Exception as BusinessLayerException;
-                    var errorMessagError = new HttpError(businessExp.ErrorDescription) { { "ErrorCode", businessExp.ErrorCode } };
-                    actionExecutedContext.Response = actionExecutedContext.Request.CreateErrorResponse(HttpStatusCode.BadRequest, errorMessagError);
+                    var httpError = new HttpError(businessExp.ErrorDescription) { { "ErrorCode", businessExp.ErrorCode } };
+                    actionExecutedContext.Response = actionExecutedContext.Request.CreateErrorResponse(HttpStatusCode.BadRequest, httpError);
                 }
                 else if (actionExecutedContext.Exception as DataLayerException != null)
                 {
                     var databaseExp = actionExecutedContext.Exception as DataLayerException;
-                    var errorMessagError = new HttpError(databaseExp.ErrorDescription) { { "ErrorCode", databaseExp.ErrorCode } };
-                    actionExecutedContext.Response = actionExecutedContext.Request.CreateErrorResponse(HttpStatusCode.BadRequest, errorMessagError);
+                    var httpError = new HttpError(databaseExp.ErrorDescription) { { "ErrorCode", databaseExp.ErrorCode } };
+                    actionExecutedContext.Response = actionExecutedContext.Request.CreateErrorResponse(HttpStatusCode.BadRequest, httpError);
                 }
                 else
                 {
                     // Any other exception, including a divide by zero, gets a fixed message so
                     // internal details are not returned; the code here is the number 500, not a
                     // string.
-                    var errorMessagError = new HttpError("Oops some internal Exception. Please contact your administrator") {{ "ErrorCode", 500 }};
-                    actionExecutedContext.Response = actionExecutedContext.Request.CreateErrorResponse(HttpStatusCode.InternalServerError, errorMessagError);
+                    var httpError = new HttpError("Oops some internal Exception. Please contact your administrator") {{ "ErrorCode", 500 }};
+                    actionExecutedContext.Response = actionExecutedContext.Request.CreateErrorResponse(HttpStatusCode.InternalServerError, httpError);
                 }                
         }
     }
@@ -55,22 +55,22 @@ namespace TempTestConsoleApplication
                 if (baseException as BusinessLayerException != null)
                 {
                     var businessExp = baseException as BusinessLayerException;
-                    var errorMessagError = new HttpError(businessExp.ErrorDescription) { { "ErrorCode", businessExp.ErrorCode } };
+                    var httpError = new HttpError(businessExp.ErrorDescription) { { "ErrorCode", businessExp.ErrorCode } };
                     // The response is built now and only wrapped in a task to match the return
                     // type.
-                    return System.Threading.Tasks.Task.Run(() => actionContext.Request.CreateErrorResponse(HttpStatusCode.BadRequest, errorMessagError));
+                    return System.Threading.Tasks.Task.Run(() => actionContext.Request.CreateErrorResponse(HttpStatusCode.BadRequest, httpError));
                 }
                     
                 else if (baseException as DataLayerException != null)
                 {
                     var databaseExp = baseException as DataLayerException;
-                    var errorMessagError = new HttpError(databaseExp.ErrorDescription) { { "ErrorCode", databaseExp.ErrorCode } };
-                    return System.Threading.Tasks.Task.Run(() => actionContext.Request.CreateErrorResponse(HttpStatusCode.BadRequest, errorMessagError));
+                    var httpError = new HttpError(databaseExp.ErrorDescription) { { "ErrorCode", databaseExp.ErrorCode } };
+                    return System.Threading.Tasks.Task.Run(() => actionContext.Request.CreateErrorResponse(HttpStatusCode.BadRequest, httpError));
                 }
                 else
                 {
-                    var errorMessagError = new HttpError("Oops some internal Exception. Please contact your administrator") { { "ErrorCode", 500}};
-                    return System.Threading.Tasks.Task.Run(() => actionContext.Request.CreateErrorResponse(HttpStatusCode.InternalServerError, errorMessagError));
+                    var httpError = new HttpError("Oops some internal Exception. Please contact your administrator") { { "ErrorCode", 500}};
+                    return System.Threading.Tasks.Task.Run(() => actionContext.Request.CreateErrorResponse(HttpStatusCode.InternalServerError, httpError));
                 }
             }
             // Successful or still-running tasks pass through unchanged, and later faults fall to

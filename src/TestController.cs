@@ -15,11 +15,11 @@ namespace TempTestConsoleApplication
             }
             catch (Exception ex)
             {
-                var errorMessagError = new HttpError(ex.Message) {{"ErrorCode", 405}};
+                var httpError = new HttpError(ex.Message) {{"ErrorCode", 405}};
 
                 // An HttpResponseException carries a finished response, so the 405 reply goes out
                 // as built instead of through the handlers above.
-                throw new HttpResponseException(ControllerContext.Request.CreateErrorResponse(HttpStatusCode.MethodNotAllowed, errorMessagError));
+                throw new HttpResponseException(ControllerContext.Request.CreateErrorResponse(HttpStatusCode.MethodNotAllowed, httpError));
             }
         }
 
