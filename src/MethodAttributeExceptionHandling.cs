@@ -56,8 +56,8 @@ namespace TempTestConsoleApplication
                 {
                     var businessExp = baseException as BusinessLayerException;
                     var httpError = new HttpError(businessExp.ErrorDescription) { { "ErrorCode", businessExp.ErrorCode } };
-                    // The response is built now and only wrapped in a task to match the return
-                    // type.
+                    // The error body is built now; Task.Run makes the response from it to match the
+                    // return type.
                     return System.Threading.Tasks.Task.Run(() => actionContext.Request.CreateErrorResponse(HttpStatusCode.BadRequest, httpError));
                 }
                     

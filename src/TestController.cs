@@ -18,7 +18,7 @@ namespace TempTestConsoleApplication
                 var httpError = new HttpError(ex.Message) {{"ErrorCode", 405}};
 
                 // An HttpResponseException carries a finished response, so the 405 reply goes out
-                // as built instead of through the handlers above.
+                // as built instead of through the exception filter and the custom invoker.
                 throw new HttpResponseException(ControllerContext.Request.CreateErrorResponse(HttpStatusCode.MethodNotAllowed, httpError));
             }
         }

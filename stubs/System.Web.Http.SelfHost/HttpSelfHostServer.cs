@@ -68,7 +68,7 @@ namespace System.Web.Http.SelfHost
                     // The listener was stopped.
                     return;
                 }
-                var serving = ServeAsync(context);
+                _ = ServeAsync(context);
             }
         }
 
